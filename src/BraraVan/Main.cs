@@ -132,7 +132,7 @@ namespace BraraVan {
 		/// </summary>
 		public void CreateTask() {
 			curTask = new List<int>();
-			string message = "Thou hast to mix ";
+			string message = "Thou hast to mix";
 			for (int i = 0; i < taskCount; i++) {
 				while (true) {
 					int index = UnityEngine.Random.Range(0, reagentPrefabs.Length);

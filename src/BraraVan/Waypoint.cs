@@ -112,9 +112,8 @@ namespace BraraVan
 							length++;
 						}while(bwd!=null);
 
-						// The loop counted parent steps including the start; one more slot is
-						// added, and the start slot is filled directly with A.
-						length++;
+						// The loop counted the nodes from the goal back to the start; the start
+						// slot is filled directly with A.
 
 						// set result path
 						path = new Waypoint[length];
