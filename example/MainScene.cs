@@ -60,6 +60,7 @@ public static class MainScene {
 			player.reagentCountBoard = Text("Stars", obj.transform, "");
 			player.punchPrefab = punch;
 			player.freezeStars = Make("Freeze stars", obj.transform, new Vector3(0, 2, 0));
+			player.freezeStars.SetActive(false);
 			player.myCauldron = cauldron.AddComponent<Cauldron>();
 		}
 
