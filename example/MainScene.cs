@@ -40,8 +40,9 @@ public static class MainScene {
 		GameObject punch = Make("Punch", prefabs, Vector3.zero);
 		GameObject fist = Make("Fist", punch.transform, new Vector3(0, 0, 1));
 		fist.AddComponent<Renderer>();
-		punch.AddComponent<Punch>().sphere = fist.AddComponent<SphereCollider>();
-		punch.GetComponent<Punch>().sphere.radius = 1;
+		SphereCollider sphere = fist.AddComponent<SphereCollider>();
+		sphere.radius = 1;
+		punch.AddComponent<Punch>().sphere = sphere;
 
 		Player[] players = new Player[2];
 		for (int i = 0; i < 2; i++) {
