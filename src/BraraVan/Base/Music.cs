@@ -19,16 +19,20 @@ namespace BraraVan.Base {
 				source.volume = 0;
 			}
 			if (source.clip == clip) {
-				DOTween.To(() => source.volume, val => source.volume = val, volume, fadeSeconds);
+				Fade(volume, fadeSeconds);
 				return;
 			}
 			float outSeconds = source.clip == null ? 0 : (clip == null ? fadeSeconds : fadeSeconds / 2);
-			DOTween.To(() => source.volume, val => source.volume = val, 0, outSeconds).OnComplete(() => {
+			Fade(0, outSeconds).OnComplete(() => {
 				source.clip = clip;
 				if (clip == null) return;
 				source.Play();
-				DOTween.To(() => source.volume, val => source.volume = val, volume, fadeSeconds - outSeconds);
+				Fade(volume, fadeSeconds - outSeconds);
 			});
+		}
+
+		private static Tweener Fade(float volume, float seconds) {
+			return DOTween.To(() => source.volume, val => source.volume = val, volume, seconds);
 		}
 	}
 }
