@@ -237,6 +237,21 @@ public class GameTests {
 		Assert.True(visited.Count >= 2);
 		Assert.True(lookedOut);
 		Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "Dust");
+		// Sent to the blackboard during a watch wait, he writes only there; a failed search is no walk.
+		main.teacher.waitTimeWalkingAroundMin = main.teacher.waitTimeWalkingAroundMax = 2;
+		Waypoint board = waypoints.Single(w => w.type == Waypoint.Type.Blackboard);
+		for (int still = 0; still < 60; still++) {
+			Vector3 at = main.teacher.transform.position;
+			Engine.Step();
+			if (Vector3.Distance(at, main.teacher.transform.position) > 0 || board.Contains(at)) still = 0;
+		}
+		main.teacher.GoToBlackboard();
+		int writes = output.ToString().Split("PotionWrite").Length;
+		for (int i = 0; i < 1000 && output.ToString().Split("PotionWrite").Length == writes; i++) Engine.Step();
+		Assert.True(board.Contains(main.teacher.transform.position, 0.1f));
+		board.neighbours = new Waypoint[0];
+		Wait(10);
+		Assert.DoesNotContain("NullReferenceException", output.ToString());
 	}
 
 	[Fact]

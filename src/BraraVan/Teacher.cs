@@ -279,6 +279,8 @@ namespace BraraVan
 			{
 				SetState(State.Walk);
 				curStateTarget = StateTarget.WriteOnBlackboard;
+				// A pending watch wait would end the walk early.
+				waitTime = 0;
 			}
 		}
 
@@ -318,9 +320,9 @@ namespace BraraVan
 					curStateTarget = StateTarget.WalkAround;
 					break;
 				case StateTarget.WalkAround:
-					// The Find result is ignored here; on failure curPath stays null and the Walk
-					// state reads its Length.
-					FindPath(WPTarget.NormalOnly);
+					// A failed search watches once more instead of walking; then he tries again.
+					if(!FindPath(WPTarget.NormalOnly))
+						goto case StateTarget.Watch;
 					SetState(State.Walk);
 					curStateTarget = StateTarget.Watch;
 					break;

@@ -160,9 +160,7 @@ namespace BraraVan
 								openNode.G = cost;
 								openNode.F = cost + openNode.H;
 								openNode.parent = current;
-								// The comparer floors the F difference, so nodes less than 1 apart
-								// compare as equal and keep no fixed order.
-								open.Sort((a,b)=>Mathf.FloorToInt(a.F - b.F));
+								open.Sort((a,b)=>a.F.CompareTo(b.F));
 							}
 						}
 						else
@@ -171,7 +169,7 @@ namespace BraraVan
 							float F = cost + H;
 							Node n = new Node (neighBlock, current, F, cost, H);
 							open.Add (n);
-							open.Sort ((a, b) => Mathf.FloorToInt (a.F - b.F));
+							open.Sort ((a, b) => a.F.CompareTo (b.F));
 						}
 					}
 				}
