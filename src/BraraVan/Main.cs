@@ -60,8 +60,8 @@ namespace BraraVan {
 		private Dictionary<Transform, Tip> tips = new Dictionary<Transform, Tip>(3);
 		private List<Collectible> collectibles = new List<Collectible>(3);
 		private Dictionary<Transform, Collectible> collectiblesTipped = new Dictionary<Transform, Collectible>(2);
-		private List<Transform> allSpawners = new List<global::UnityEngine.Transform>();
-		private List<int> freeSpawners = new List<global::System.Int32>();
+		private List<Transform> allSpawners = new List<Transform>();
+		private List<int> freeSpawners = new List<int>();
 		private float blubberTimer = 0;
 		public GameObject escapeText;
 		private float escapeTimer;
