@@ -23,7 +23,7 @@ namespace BraraVan {
 			DOTween.To(() => r.material.color, val => r.material.color = val, fromColor, duration).SetEase(Ease.InQuad).OnComplete(() => Destroy(gameObject));
 			velocity = puncher.velocity * 0.2f;
 			bool hit = false;
-			bool found = false;
+			bool hitTeacher = false;
 			// A player hit by several colliders may be checked more than once. GetPunched rejects
 			// every hit after the first because of the freeze.
 			foreach (Collider col in Physics.OverlapSphere(sphere.transform.position, sphere.radius)) {
@@ -35,7 +35,7 @@ namespace BraraVan {
 							hit = true;
 						}
 					} else if (body.GetComponent<Teacher>() != null) {
-						found = true;
+						hitTeacher = true;
 						hit = true;
 					}
 				}
@@ -44,7 +44,7 @@ namespace BraraVan {
 				Main.inst.sndHitOuch.Play();
 				// Punching the teacher has severity 6, which always angers the teacher. Hitting a
 				// player has severity 4, which matters only if the teacher is watching.
-				Main.inst.PlayerDidBad(byPlayer, found ? 6 : 4);
+				Main.inst.PlayerDidBad(byPlayer, hitTeacher ? 6 : 4);
 			} else {
 				Main.inst.sndHitFail.Play();
 			}
