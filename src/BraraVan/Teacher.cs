@@ -73,15 +73,15 @@ namespace BraraVan
 			waypointsNormal = new List<Waypoint>();
 			waypointsBlackboard = new List<Waypoint>();
 
-			foreach(var wpn in waypointsTrans.GetComponentsInChildren<Waypoint>())
+			foreach(var wp in waypointsTrans.GetComponentsInChildren<Waypoint>())
 			{
-				if(wpn.type == Waypoint.Type.Blackboard)
+				if(wp.type == Waypoint.Type.Blackboard)
 				{
-					waypointsBlackboard.Add(wpn);
+					waypointsBlackboard.Add(wp);
 				}
 				else
 				{
-					waypointsNormal.Add(wpn);
+					waypointsNormal.Add(wp);
 				}
 			}
 

@@ -137,20 +137,20 @@ namespace BraraVan
 					int countNeighbours = current.wp.neighbours.Length;
 					for(int i = 0; i < countNeighbours; i++)
 					{
-						Waypoint neighBlock = current.wp.neighbours[i];
-						if(neighBlock == null)
+						Waypoint neighbour = current.wp.neighbours[i];
+						if(neighbour == null)
 						{
 							continue;
 						}
 						
-						Node closedNode = closed.Find(n=>n.wp==neighBlock);
+						Node closedNode = closed.Find(n=>n.wp==neighbour);
 					// in closed
 						if(closedNode!=null)
 						{
 							continue;
 						}
 							
-						Node openNode = open.Find(n=>n.wp==neighBlock);
+						Node openNode = open.Find(n=>n.wp==neighbour);
 
 						if(openNode!=null)
 						{
@@ -165,9 +165,9 @@ namespace BraraVan
 						}
 						else
 						{
-							float H = GetManhattanDistance(neighBlock.transform.position, B.transform.position);
+							float H = GetManhattanDistance(neighbour.transform.position, B.transform.position);
 							float F = cost + H;
-							Node n = new Node (neighBlock, current, F, cost, H);
+							Node n = new Node (neighbour, current, F, cost, H);
 							open.Add (n);
 							open.Sort ((a, b) => a.F.CompareTo (b.F));
 						}
@@ -185,14 +185,14 @@ namespace BraraVan
 				public float G;
 				public float H;
 
-				public Node(Waypoint block)
+				public Node(Waypoint wp)
 				{
-					this.wp = block;
+					this.wp = wp;
 				}
 
-				public Node(Waypoint block, Node parent, float F, float G, float H)
+				public Node(Waypoint wp, Node parent, float F, float G, float H)
 				{
-					this.wp = block;
+					this.wp = wp;
 					this.parent = parent;
 					this.F = F;
 					this.G = G;
