@@ -1,6 +1,3 @@
-using UnityEngine;
-using BraraVan.Base.Helpers;
-
 namespace BraraVan
 {
 	/// <summary>
